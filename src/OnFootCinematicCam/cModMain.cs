@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using GTA;
 using GTA.Math;
 using GTA.Native;
+using Control = GTA.Control;
 
 using GTAVCameraClasses;
 
@@ -181,8 +182,10 @@ namespace OnFootCinematicCam
                 // Only peds within 2 units are considered for the targeted case, roughly melee
                 // reach.
                 Ped[] NearbyPeds = World.GetNearbyPeds(pdPlayer, 2.0F);
-                // Cleared each tick so a stale target from an earlier frame cannot trigger a shot.
+                // Cleared each tick, with the targeting flag, so a stale target from an earlier
+                // frame cannot trigger a shot.
                 pdTargetedPed = null;
+                PlayerIsTargeting = false;
 
                 foreach (Ped _ped in NearbyPeds)
                 {
