@@ -125,7 +125,7 @@ namespace OnFootCinematicCam
                 // The ini holds a percentage; 75 becomes 0.75. Exact float equality below works
                 // only because the same literals produce the same floats, for example 25/100F
                 // equals 0.25F.
-                float iniSpeed = (float) ModSettings.GetValue<int>("SPEED", "Speed", 75) / 100.0F;
+                float iniSpeed = ModSettings.GetValue<int>("SPEED", "Speed", 75) / 100.0F;
                 bool FoundSpeed = false;
                 iTimeScaleIndex = 0;
 
@@ -155,7 +155,7 @@ namespace OnFootCinematicCam
             // Index is always 0 to 4 here, either from a match or the fallback.
             fTimeScale = fTimeScales[iTimeScaleIndex];
 
-            (debugTextContainer as UIRectangle).Position = new Point(0, 50);
+            debugTextContainer.Position = new Point(0, 50);
             debugTextContainer.Items.Add(debugRayText);
             debugTextContainer.Items.Add(debugRayPedText);
             UI.Notify("Cinematic Speed: " + (fTimeScale * 100).ToString() + "%");
@@ -265,7 +265,7 @@ namespace OnFootCinematicCam
             {
                 DrawLines();
 
-                (debugTextContainer as UIRectangle).Draw();
+                debugTextContainer.Draw();
             }
         }
         void DrawLines()
