@@ -386,10 +386,7 @@ namespace OnFootCinematicCam
         {
             ccCinematic = null;
 
-             Vector3 v3Player = pdPlayer.Position;
-             Vector3 v3TargetedPed = new Vector3(0.0F, 0.0F, 0.0F);
-
-            v3TargetedPed = _targetPed.Position;
+            Vector3 v3TargetedPed = _targetPed.Position;
 
             KillCamTimer = KillCamTimeLength;
 
