@@ -18,6 +18,7 @@ namespace GTAVCameraClasses
         string strCameraType;
 
         int iCameraExpiryTime;
+        Boolean bCameraExpired;
 
         Vector3 v3CamPosition;
         Vector3 v3CamRotation;
@@ -67,6 +68,7 @@ namespace GTAVCameraClasses
             v3CamPosition = position;
             v3Camtarget = target;
             iCameraExpiryTime = cameraTime;
+            bCameraExpired = false;
             v3MoveDistanceXYZ = moveDistance;
             bCameraEaseInOut = easeInOut;
             fFieldOfView = fov;
@@ -98,11 +100,12 @@ namespace GTAVCameraClasses
             // 100 ms at 0.5 removes 200.
             iCameraExpiryTime -= (int)(elapsedGameTime / fTimeScale);
 
-            //check for cam expiry
-            if(iCameraExpiryTime <= 0)
+            //check for cam expiry, raised once a shot
+            if(iCameraExpiryTime <= 0 && bCameraExpired == false)
             {
-                //raise event
-                CameraExpired();
+                bCameraExpired = true;
+                //raise event, if anyone listens
+                CameraExpired?.Invoke();
             }
 
             switch (strCameraType)

@@ -37,6 +37,9 @@ namespace OnFootCinematicCam.Tests
 
             ccShot.Update(500);
             Assert.Equal(1, iExpired);
+
+            ccShot.Update(500);
+            Assert.Equal(1, iExpired);
         }
 
         [Fact]
@@ -57,6 +60,10 @@ namespace OnFootCinematicCam.Tests
             ccShot.Update(100);
 
             Assert.Equal(800, ccShot.CameraExpiryTime);
+
+            // Expires with no handler subscribed.
+            ccShot.Update(400);
+            Assert.Equal(0, ccShot.CameraExpiryTime);
         }
     }
 }
