@@ -182,10 +182,11 @@ namespace OnFootCinematicCam
                 // Only peds within 2 units are considered for the targeted case, roughly melee
                 // reach.
                 Ped[] NearbyPeds = World.GetNearbyPeds(pdPlayer, 2.0F);
-                // Cleared each tick, with the targeting flag, so a stale target from an earlier
-                // frame cannot trigger a shot.
+                // Cleared each tick, with the targeting and ray flags, so a stale target from an
+                // earlier frame cannot trigger a shot.
                 pdTargetedPed = null;
                 PlayerIsTargeting = false;
+                bFoundRayCastPed = false;
 
                 foreach (Ped _ped in NearbyPeds)
                 {
@@ -209,8 +210,8 @@ namespace OnFootCinematicCam
                     FoundRayTargetLeft = World.Raycast(RayOrigin, RayTargetLeft, IntersectOptions.Peds1, pdPlayer);
                     FoundRayTargetRight = World.Raycast(RayOrigin, RayTargetRight, IntersectOptions.Peds1, pdPlayer);
 
-                    // When either ray misses, bFoundRayCastPed keeps its previous value and is
-                    // reset only when a shot ends.
+                    // When either ray misses, bFoundRayCastPed stays cleared from the start of
+                    // this tick.
                     if (FoundRayTargetLeft.DitHitAnything == true && FoundRayTargetRight.DitHitAnything == true)
                     {
                         if (FoundRayTargetLeft.HitEntity == FoundRayTargetRight.HitEntity)

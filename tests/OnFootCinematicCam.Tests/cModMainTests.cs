@@ -135,9 +135,12 @@ namespace OnFootCinematicCam.Tests
         }
 
         [Fact]
-        public void PedThatOnlyOneRayHitsStartsNoShot()
+        public void PedThatOnlyOneRayHitsOrThatIsGoneStartsNoShot()
         {
             cModMain mmScript = StartScript();
+            Ped pdGone = AddPed(0.0F, 2.5F);
+            Tick(mmScript, 16);
+            World.Entities.Remove(pdGone);
             AddPed(-0.3F, 1.5F);
 
             Attack(mmScript);
